@@ -309,7 +309,7 @@ namespace PrinterExtensionDesktop
             }
 
             //merge the docked, preset shortcut from Printer Property Bag
-            IEnumerable<XElement> xlShortcutsList = xlShortcuts.Elements("Shortcut");
+            IEnumerable<XElement> xlShortcutsList = xlShortcuts.Elements("Shortcut").ToList();
             foreach (XElement xlShortcut in xlShortcutsList)
             {
                 XElement xlCurrentShortcut = xlShortcut as XElement;
