@@ -249,6 +249,7 @@ namespace PrinterExtensionDesktop
                 {
                     sDuplexUnit = "Installed";
                 }
+                duplexInstalled = sDuplexUnit;
 
                 PrintSchemaFeatureHelper duplexFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobHPManualDuplexSupport");
 

@@ -133,18 +133,9 @@ namespace PrinterExtensionDesktop
             defaultLocaleName = CultureInfo.CurrentCulture.Name;
             PrinterWithSameNameExist = PrinterSettings.InstalledPrinters.Cast<string>().Contains(PrinterQueue.Name);
 
-            IPrinterPropertyBag printerPropertyBag = PrinterQueue.GetProperties();
             try
             {
-                duplexInstalled = printerPropertyBag.GetString("Config:DuplexUnit");
-            }
-            catch
-            {
-                duplexInstalled = "Installed";
-            }
-            try
-            {
-                sb = new StringBuilder(printerPropertyBag.GetString("CustomSizes"));
+                sb = new StringBuilder(PrinterQueue.GetProperties().GetString("CustomSizes"));
             }
             catch
             {
