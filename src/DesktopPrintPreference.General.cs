@@ -361,7 +361,8 @@ namespace PrinterExtensionDesktop
                 listPrintingShortcuts.SelectedIndex = 0;
 
             //show the shortcut features
-            this.visible_collapsed_shortcuts(((ListBoxItem)listPrintingShortcuts.SelectedItem).Tag as XElement);
+            if (listPrintingShortcuts.SelectedItem != null)
+                this.visible_collapsed_shortcuts(((ListBoxItem)listPrintingShortcuts.SelectedItem).Tag as XElement);
 
             //Disable "Delete" button when select preset shortcut or "Normal" shortcut for listPrintingShortcuts 
             ListBoxItem selectedItem = listPrintingShortcuts.SelectedItem as ListBoxItem;
