@@ -141,13 +141,13 @@ namespace PrinterExtensionDesktop
                     if (desiredString == "_Globalized_MediaSize")
                     {
                         if (defaultLocaleName == "en-US")
-                            desiredString = "NorthAmericaLetter";
+                            desiredString = getQName("NorthAmericaLetter", psk);
                         else
-                            desiredString = "ISOA4";
+                            desiredString = getQName("ISOA4", psk);
                     }
                     else if (desiredString == "_Globalized_PhotoMediaSize")
                     {
-                        desiredString = "HP_4X6_IN";
+                        desiredString = getQName("HP_4X6_IN", mti);
                     }
                 }
                 if (shortName == "JobDuplexAllDocumentsContiguously")
@@ -194,16 +194,16 @@ namespace PrinterExtensionDesktop
                                     // at 42 ppm does not.
                                     if ((strColorSupport == "Color" && iEngineSpeed >= 40) ||
                                         (strColorSupport == "Monochrome" && iEngineSpeed >= 45))
-                                        desiredString = "TwoSidedLongEdge";
+                                        desiredString = getQName("TwoSidedLongEdge", psk);
                                     else
-                                        desiredString = "OneSided";
+                                        desiredString = getQName("OneSided", psk);
                                 }
                                 else
-                                    desiredString = "OneSided";
+                                    desiredString = getQName("OneSided", psk);
 
                                 break;
                             default:
-                                desiredString = "OneSided";
+                                desiredString = getQName("OneSided", psk);
                                 break;
                         }
                     }
@@ -643,7 +643,7 @@ namespace PrinterExtensionDesktop
                         string TicketDuplexOption = xlTicketDuplexOption.Attribute("name").Value;
                         // One-sided options carry no duplex mode; for the others an existing mode
                         // is set to automatic or manual by whether the unit is installed.
-                        if (TicketDuplexOption != "OneSided")
+                        if (TicketDuplexOption != getQName("OneSided", psk))
                         {
                             XElement DuplexMode = xlTicketDuplexOption.Elements(psf + "ScoredProperty")
                                                                   .FirstOrDefault(node => node.Attribute("name").Value == getQName("DuplexMode", psk));
