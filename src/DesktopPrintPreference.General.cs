@@ -424,7 +424,7 @@ namespace PrinterExtensionDesktop
                 if (helper.Options[0].Name == "Standard")
                     helper.SelectedOption = helper.Options[(chkReverse.IsChecked.GetValueOrDefault() && chkReverse.IsChecked.HasValue) ? 1 : 0];
                 else if (helper.Options[0].Name == "Reverse")
-                    helper.SelectedOption = helper.Options[(chkReverse.IsChecked.GetValueOrDefault() && chkReverse.IsChecked.HasValue) ? 1 : 0];
+                    helper.SelectedOption = helper.Options[(chkReverse.IsChecked.GetValueOrDefault() && chkReverse.IsChecked.HasValue) ? 0 : 1];
             }
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaSize");

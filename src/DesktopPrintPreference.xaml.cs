@@ -288,7 +288,8 @@ namespace PrinterExtensionDesktop
         {
             ShowOptions(cboResolution, "PageOutputQuality");
             ShowOptions(cboPrintInGrayscale, "PageOutputColor");
-            chkReverse.IsChecked = SelectedOptionIndex("JobPageOrder") == 1;
+            PrintSchemaFeatureHelper helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobPageOrder");
+            chkReverse.IsChecked = helper != null && helper.SelectedOption != null && helper.SelectedOption.Name == "Reverse";
             ShowOptions(cboPageMediaSize, "PageMediaSize");
             ShowOptions(cboPageMediaType, "PageMediaType");
             ShowOptions(cboDocumentInputBin, "JobInputBin");
@@ -304,7 +305,7 @@ namespace PrinterExtensionDesktop
             ShowOptions(cboDocumentNUp, "DocumentNUp");
 
             cboBookletLayout.Items.Clear();
-            PrintSchemaFeatureHelper helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "DocumentBinding");
+            helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "DocumentBinding");
             if (helper != null)
             {
                 foreach (IPrintSchemaOption option in helper.Options)
