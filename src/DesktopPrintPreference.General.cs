@@ -272,13 +272,20 @@ namespace PrinterExtensionDesktop
 
                     string shortcutName = "";
                     // Shortcut keys are 1-based, so a count of 3 reads Shortcut.1 through
-                    // Shortcut.3. One bad entry throws out of the loop and drops it and every
-                    // later entry.
+                    // Shortcut.3. A bad entry is skipped and the later entries still load.
                     for (int i = 0; i < numShortcut; i++)
                     {
-                        XElement xlChild = XElement.Parse(DriverPropertyBag.GetString("Shortcut." + (i +1).ToString()));
+                        XElement xlChild;
+                        try
+                        {
+                            xlChild = XElement.Parse(DriverPropertyBag.GetString("Shortcut." + (i +1).ToString()));
 
-                        shortcutName = xlChild.Attribute("name").Value;
+                            shortcutName = xlChild.Attribute("name").Value;
+                        }
+                        catch
+                        {
+                            continue;
+                        }
 
                         if(shortcutName == "_Duplex" || shortcutName == "_FastEco")
                         {
