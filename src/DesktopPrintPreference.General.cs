@@ -681,7 +681,7 @@ namespace PrinterExtensionDesktop
             if (xlTicketNUp != null)
             {
                 //remove any PresentationDirection child
-                XElement xlSubFeature = xlTicketNUp.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == "psk:PresentationDirection");
+                XElement xlSubFeature = xlTicketNUp.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("PresentationDirection", psk));
                 // Nested direction and border features are stripped from N-up, leaving the
                 // top-level features as the only source of these values.
                 if (xlSubFeature != null)
