@@ -429,9 +429,9 @@ namespace PrinterExtensionDesktop
             if (helper != null)
             {
                 if (helper.Options[0].Name == "Standard")
-                    helper.SelectedOption = helper.Options[(chkReverse.IsChecked.GetValueOrDefault() && chkReverse.IsChecked.HasValue) ? 1 : 0];
+                    helper.SelectedOption = helper.Options[(chkReverse.IsChecked == true) ? 1 : 0];
                 else if (helper.Options[0].Name == "Reverse")
-                    helper.SelectedOption = helper.Options[(chkReverse.IsChecked.GetValueOrDefault() && chkReverse.IsChecked.HasValue) ? 0 : 1];
+                    helper.SelectedOption = helper.Options[(chkReverse.IsChecked == true) ? 0 : 1];
             }
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaSize");
@@ -472,13 +472,13 @@ namespace PrinterExtensionDesktop
 
                 // Both sides with flip up maps to option 2, both sides without flip up to option
                 // 1, and any other state to option 0.
-                if((chkPrintOnBothSides.IsChecked.GetValueOrDefault() && chkPrintOnBothSides.IsChecked.HasValue) && 
-                   (chkFlipPagesUp.IsChecked.GetValueOrDefault() && chkFlipPagesUp.IsChecked.HasValue))
+                if((chkPrintOnBothSides.IsChecked == true) && 
+                   (chkFlipPagesUp.IsChecked == true))
                 {
                     helper.SelectedOption = helper.Options[2];
                 }
-                else if ((chkPrintOnBothSides.IsChecked.GetValueOrDefault() && chkPrintOnBothSides.IsChecked.HasValue) && 
-                         (!chkFlipPagesUp.IsChecked.GetValueOrDefault() && chkFlipPagesUp.IsChecked.HasValue))
+                else if ((chkPrintOnBothSides.IsChecked == true) && 
+                         (chkFlipPagesUp.IsChecked == false))
                 {
                     helper.SelectedOption = helper.Options[1];
                 }
@@ -497,11 +497,11 @@ namespace PrinterExtensionDesktop
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBlackText");
             if (helper != null)
-                helper.SelectedOption = helper.Options[(chkBlackText.IsChecked.GetValueOrDefault() && chkBlackText.IsChecked.HasValue) ? 1 : 0];
+                helper.SelectedOption = helper.Options[(chkBlackText.IsChecked == true) ? 1 : 0];
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageOrientation");
             if (helper != null)
-                helper.SelectedOption = helper.Options[(rdoPortrait.IsChecked.GetValueOrDefault() && rdoPortrait.IsChecked.HasValue) ? 0 : 1];
+                helper.SelectedOption = helper.Options[(rdoPortrait.IsChecked == true) ? 0 : 1];
 
             #endregion
 
@@ -540,11 +540,11 @@ namespace PrinterExtensionDesktop
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobNUpBorders");
             if (helper != null)
-                helper.SelectedOption = helper.Options[(!chkNUpBorders.IsChecked.GetValueOrDefault() && chkNUpBorders.IsChecked.HasValue) ? 0 : 1];
+                helper.SelectedOption = helper.Options[(chkNUpBorders.IsChecked == false) ? 0 : 1];
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobFlipPageUp");
             if (helper != null)
-                helper.SelectedOption = helper.Options[(chkFlipPagesUp.IsChecked.GetValueOrDefault() && chkFlipPagesUp.IsChecked.HasValue) ? 1 : 0];
+                helper.SelectedOption = helper.Options[(chkFlipPagesUp.IsChecked == true) ? 1 : 0];
 
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBorderless");
@@ -557,11 +557,11 @@ namespace PrinterExtensionDesktop
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobHPRlt");
             if (helper != null)
-                helper.SelectedOption = helper.Options[(chkRLT.IsChecked.GetValueOrDefault() && chkRLT.IsChecked.HasValue) ? 1 : 0];
+                helper.SelectedOption = helper.Options[(chkRLT.IsChecked == true) ? 1 : 0];
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobHPMaxDpi");
             if (helper != null)
-                helper.SelectedOption = helper.Options[(chkMaxDPI.IsChecked.GetValueOrDefault() && chkMaxDPI.IsChecked.HasValue) ? 1 : 0];
+                helper.SelectedOption = helper.Options[(chkMaxDPI.IsChecked == true) ? 1 : 0];
 
             helper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "DocumentMargins");
             if (helper != null)
