@@ -132,8 +132,7 @@ namespace PrinterExtensionDesktop
                     continue;
                 }
 
-                string desiredString = null;
-                desiredString = el.Attribute("option").Value;
+                string desiredString = el.Attribute("option").Value;
                 if (shortName == "PageMediaSize")
                 {
                     // Placeholder sizes resolve by locale: en-US gets Letter, every other locale
@@ -320,16 +319,15 @@ namespace PrinterExtensionDesktop
             IEnumerable<XElement> xlShortcutsList = xlShortcuts.Elements("Shortcut").ToList();
             foreach (XElement xlShortcut in xlShortcutsList)
             {
-                XElement xlCurrentShortcut = xlShortcut as XElement;
                 // This query is lazy; it is evaluated again for the loop below, after the entries
                 // were added, so the docked flag is set on the saved copies that were just
                 // inserted. Every saved shortcut must carry docked and name attributes or this
                 // throws.
                 IEnumerable<XElement> xlDockedShortcutList = from node in tempSettings.Elements("Shortcut")
-                                                             where (node.Attribute("docked").Value == "true" && node.Attribute("name").Value == xlCurrentShortcut.Attribute("name").Value)
+                                                             where (node.Attribute("docked").Value == "true" && node.Attribute("name").Value == xlShortcut.Attribute("name").Value)
                                                              select node;
                 // Docked saved shortcuts are placed directly after the preset of the same name.
-                xlCurrentShortcut.AddAfterSelf(xlDockedShortcutList);
+                xlShortcut.AddAfterSelf(xlDockedShortcutList);
                 foreach (XElement xl in xlDockedShortcutList)
                     xl.SetAttributeValue("docked", "true");
             }
@@ -338,8 +336,7 @@ namespace PrinterExtensionDesktop
             xlShortcutsList = xlShortcuts.Elements("Shortcut");
             foreach (XElement xlShortcut in xlShortcutsList)
             {
-                XElement xlCurrentShortcut = xlShortcut;
-                settingsLBItem item = new settingsLBItem(xlCurrentShortcut);
+                settingsLBItem item = new settingsLBItem(xlShortcut);
 
                 listPrintingShortcuts.Items.Add(item.lbi);
             }
