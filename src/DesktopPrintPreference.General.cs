@@ -350,16 +350,16 @@ namespace PrinterExtensionDesktop
             if (elShortcutName != null)
             {
                 // An unknown saved shortcut name falls back to the first entry.
-                int setSelctedItemIndex = 0;
+                int selectedItemIndex = 0;
                 for (int i = 0; i < listPrintingShortcuts.Items.Count; i++)
                 {
                     if (((XElement)(((ListBoxItem)listPrintingShortcuts.Items[i]).Tag)).Attribute("name").Value == elShortcutName.Value)
                     {
-                        setSelctedItemIndex = i;
+                        selectedItemIndex = i;
                         break;
                     }
                 }
-                listPrintingShortcuts.SelectedIndex = setSelctedItemIndex;
+                listPrintingShortcuts.SelectedIndex = selectedItemIndex;
             }
             else
                 listPrintingShortcuts.SelectedIndex = 0;
